@@ -40,7 +40,7 @@ namespace CriticalSection1 {
 				Random random = new Random(Thread.CurrentThread.ManagedThreadId);
 				while (run) {
 					// do local section
-					while (whoseTurn == 2) { }
+					while (whoseTurn == 2) { if (!run) return; }
 
 					// do critical section
 					crit(1);
@@ -60,7 +60,7 @@ namespace CriticalSection1 {
 				Random random = new Random(Thread.CurrentThread.ManagedThreadId);
 				while (run) {
 					// do local section
-					while (whoseTurn == 1) { }
+					while (whoseTurn == 1) { if (!run) return; }
 
 					// do critical section
 					crit(2);
@@ -77,7 +77,7 @@ namespace CriticalSection1 {
 			P2.Start();
 
 			Console.ReadLine();
-			// Each thread stops only after finishing its current turn and rest.
+			// Each thread stops after finishing its current turn and rest, or at once while waiting for its turn.
 			run = false;
 			P1.Join();
 			P2.Join();
