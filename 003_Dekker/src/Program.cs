@@ -9,9 +9,9 @@ namespace Dekker
         /// C1 and C2 are 0 while their thread wants or holds the critical section and 1 otherwise.
         /// WhoseTurn (1 or 2) decides who yields when both are 0.
         /// </summary>
-        private static int C1 = 1;
-        private static int C2 = 1;
-        private static int WhoseTurn = 1; // 1 == ty, 2 == mig (den der har adgang til kritisk sektion næste gang)
+        private static volatile int C1 = 1;
+        private static volatile int C2 = 1;
+        private static volatile int WhoseTurn = 1; // 1 == ty, 2 == mig (den der har adgang til kritisk sektion næste gang)
 
         public static void crit(int procNo) // Virker bare pænere at kunne gøre det med en metode 
         {                                           
@@ -49,7 +49,7 @@ namespace Dekker
                 Random rand = new Random(Thread.CurrentThread.ManagedThreadId);
                 while (run)
                 {
-                    C1 = 0; // Opsæt 1 er i loop meddelsele, (occupy local)
+                    Interlocked.Exchange(ref C1, 0); // Opsæt 1 er i loop meddelsele, (occupy local)
                     // rand.Next(1) always returns 0, so this is Sleep(0), which only gives up the
                     // time slice.
                     Thread.Sleep(rand.Next(1));
@@ -63,7 +63,7 @@ namespace Dekker
                             while (WhoseTurn == 2) // Mens det er p2's tur, kør evig
 
                             { }
-                            C1 = 0; // Når det igen er min tur, opsæt loop meddelsele igen
+                            Interlocked.Exchange(ref C1, 0); // Når det igen er min tur, opsæt loop meddelsele igen
                         }
                     }
                     crit(1); //Kritisk sektion
@@ -80,7 +80,7 @@ namespace Dekker
                 Random rand = new Random(Thread.CurrentThread.ManagedThreadId);
                 while (run)
                 {
-                    C2 = 0;
+                    Interlocked.Exchange(ref C2, 0);
                     Thread.Sleep(rand.Next(1));
                     while (C1 == 0)
                     {
@@ -88,7 +88,7 @@ namespace Dekker
                         {
                             C2 = 1;
                             while (WhoseTurn == 1) { }
-                            C2 = 0;
+                            Interlocked.Exchange(ref C2, 0);
                         }
                     }
                     crit(2);
