@@ -7,7 +7,7 @@ namespace CriticalSection1 {
 		/// <summary>
 		/// Starts at 1, so P1 takes the first turn.
 		/// </summary>
-		private static int whoseTurn = 1;
+		private static volatile int whoseTurn = 1;
 
 		public static void crit(int procNo) {
 			// Seeding with the thread id gives each thread its own pause sequence.
@@ -40,7 +40,7 @@ namespace CriticalSection1 {
 				Random random = new Random(Thread.CurrentThread.ManagedThreadId);
 				while (run) {
 					// do local section
-					while (whoseTurn == 2) { if (!run) return; }
+					while (whoseTurn == 2) { if (!Volatile.Read(ref run)) return; }
 
 					// do critical section
 					crit(1);
@@ -60,7 +60,7 @@ namespace CriticalSection1 {
 				Random random = new Random(Thread.CurrentThread.ManagedThreadId);
 				while (run) {
 					// do local section
-					while (whoseTurn == 1) { if (!run) return; }
+					while (whoseTurn == 1) { if (!Volatile.Read(ref run)) return; }
 
 					// do critical section
 					crit(2);
