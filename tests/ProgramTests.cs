@@ -11,7 +11,8 @@ namespace Tests
     static class Programs
     {
         /// <summary>
-        /// Starts the built program as a user does, presses Enter 3 s after its first output,
+        /// Starts the built program as a user does, with every method fully optimized from its first
+        /// call as a long run would reach, presses Enter 3 s after its first output,
         /// requires that it then ends by itself with exit code 0, and returns the numbers of
         /// the critical-section sentences it printed, in order, after checking that each is whole.
         /// </summary>
@@ -21,6 +22,8 @@ namespace Tests
             {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
+                // Lets the JIT keep a plain field in a register across a spin loop at once.
+                Environment = { ["DOTNET_TieredCompilation"] = "0" },
             };
             using var process = Process.Start(start)!;
             try
